@@ -9,7 +9,7 @@ service mariadb start
 mariadb -e "create database if not exists decembre; create user if not exists decembre@localhost identified by 'decembre'; grant all on decembre.* to decembre@localhost"
 mariadb decembre < db/schema.sql
 dotnet build -nologo -v q Decembre.csproj
-for p in obj/fastcgi.pid obj/nginx.pid; do [ -f $p ] && kill $(cat $p) 2>/dev/null; rm -f $p; done
+for p in obj/*.pid; do kill $(cat $p) 2>/dev/null || true; rm -f $p; done
 fastcgi-mono-server4 /applications=/:"$PWD" /socket=tcp:127.0.0.1:9000 >obj/fastcgi.log 2>&1 &
 echo $! > obj/fastcgi.pid
 nginx -p "$PWD" -c nginx.conf

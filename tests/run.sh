@@ -5,18 +5,31 @@ cd "$(dirname "$0")/.."
 trap 'kill $(cat obj/fastcgi.pid obj/nginx.pid)' EXIT
 site=http://127.0.0.1:8080/Admin
 pass=0; fail=0
-check() { if eval "$2"; then pass=$((pass+1)); else fail=$((fail+1)); echo "FAIL: $1"; fi; }
+ok() { if [ $? = 0 ]; then pass=$((pass+1)); else fail=$((fail+1)); echo "FAIL: $1"; fi; }
 sql() { mariadb -N decembre -e "$1"; }
+photo() { sql "select PHOTOS from MEMBRES where ID='$1'"; }
+form() { curl -s -b obj/jar -c obj/jar -o obj/page -w %{http_code} --data "ACTIF=true&$1" $site/$2; }
 ids() { curl -s $site | grep -o '>STK_[0-9]*<' | tr -d '<>' | xargs; }
 sql "delete from MEMBRES; delete from PARAMS_STK"; rm -rf Users myAppLog
 
-check "the list with no member shows no row" '[ -z "$(ids)" ]'
+[ -z "$(ids)" ]; ok "the list with no member shows no row"
 sql "insert into MEMBRES (ID, NOM, ACTIF) values ('STK_0001', 'Bernard', 1), ('STK_0002', 'Martin', 0)"
-check "the list comes in descending NOM order" '[ "$(ids)" = "STK_0002 STK_0001" ]'
+[ "$(ids)" = "STK_0002 STK_0001" ]; ok "the list comes in descending NOM order"
 sql "rename table MEMBRES to MEMBRES_OFF"
-check "MEMBRES unreachable: the list answers with no row" '[ "$(curl -s -o /dev/null -w %{http_code} $site)" = 200 ] && [ -z "$(ids)" ]'
-check "MEMBRES unreachable: myAppLog gets the error" 'grep -q "localhost:.*MEMBRES" myAppLog'
-sql "rename table MEMBRES_OFF to MEMBRES"
+[ "$(curl -s -o /dev/null -w %{http_code} $site)" = 200 ] && [ -z "$(ids)" ]; ok "MEMBRES unreachable: no row"
+grep -q "localhost:.*MEMBRES" myAppLog; ok "MEMBRES unreachable: myAppLog gets the error"
+sql "rename table MEMBRES_OFF to MEMBRES; delete from MEMBRES"; rm myAppLog
+
+printf PNGDATA > obj/photo.png; curl -s -b obj/jar -c obj/jar -F file=@obj/photo.png -o /dev/null $site/Importer
+p=/Users/STK_0001/Images/STK_0001_curpro.png
+[ $(form NOM=Durand Create) = 302 ] && [ "$(photo STK_0001)" = $p ] && [ "$(curl -s 127.0.0.1:8080$p)" = PNGDATA ] && [ "$(ids)" = STK_0001 ]
+ok "a member created with an uploaded photo"
+[ $(form NOM=Sans Create) = 302 ] && [ -z "$(photo STK_0002)" ] && [ "$(ids)" = "STK_0002 STK_0001" ]; ok "a member created without upload gets the PHOTOS default"
+long=NOM_$(printf %060d 0)
+[ $(form NOM=$long Create) = 200 ] && grep -q $long obj/page && grep -q "localhost:.*NOM" myAppLog; ok "a NOM too long brings the form back"
+form NOM=Apres Create >/dev/null; [ "$(ids)" = "STK_0002 STK_0001 STK_0004" ]; ok "a failed insert uses up its number"
+sql "update PARAMS_STK set STK_MEMBRE='STK_9999'"; form NOM=Dix Create >/dev/null
+[[ "$(ids)" = *STK_10000* ]]; ok "STK_9999 is followed by STK_10000"
 
 echo "$pass passed, $fail failed"
 [ $fail = 0 ]
