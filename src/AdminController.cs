@@ -43,5 +43,19 @@ namespace Decembre.Controllers
             if (new Membres(membre, this, false).inUse) return RedirectToAction("Index");
             return View(membre);
         }
+
+        public ActionResult Edit(string id)
+        {
+            List<Membre> data;
+            new Membres(out data);
+            return View(data == null ? null : data.Find(m => m.ID == id));
+        }
+
+        [HttpPost]
+        public ActionResult Edit(Membre membre)
+        {
+            if (new Membres(membre, this).inUse) return RedirectToAction("Index");
+            return View(membre);
+        }
     }
 }

@@ -8,7 +8,7 @@ pass=0; fail=0
 ok() { if [ $? = 0 ]; then pass=$((pass+1)); else fail=$((fail+1)); echo "FAIL: $1"; fi; }
 sql() { mariadb -N decembre -e "$1"; }
 photo() { sql "select PHOTOS from MEMBRES where ID='$1'"; }
-form() { curl -s -b obj/jar -c obj/jar -o obj/page -w %{http_code} --data "ACTIF=true&$1" $site/$2; }
+form() { curl -s -b obj/jar -c obj/jar -o obj/page -w %{http_code} --data "$1" $site/$2; }
 ids() { curl -s $site | grep -o '>STK_[0-9]*<' | tr -d '<>' | xargs; }
 sql "delete from MEMBRES; delete from PARAMS_STK"; rm -rf Users myAppLog
 
@@ -22,7 +22,7 @@ sql "rename table MEMBRES_OFF to MEMBRES; delete from MEMBRES"; rm myAppLog
 
 printf PNGDATA > obj/photo.png; curl -s -b obj/jar -c obj/jar -F file=@obj/photo.png -o /dev/null $site/Importer
 p=/Users/STK_0001/Images/STK_0001_curpro.png
-[ $(form NOM=Durand Create) = 302 ] && [ "$(photo STK_0001)" = $p ] && [ "$(curl -s 127.0.0.1:8080$p)" = PNGDATA ] && [ "$(ids)" = STK_0001 ]
+[ $(form "NOM=Durand&ACTIF=true" Create) = 302 ] && [ "$(photo STK_0001)" = $p ] && [ "$(curl -s 127.0.0.1:8080$p)" = PNGDATA ] && [ "$(ids)" = STK_0001 ]
 ok "a member created with an uploaded photo"
 [ $(form NOM=Sans Create) = 302 ] && [ -z "$(photo STK_0002)" ] && [ "$(ids)" = "STK_0002 STK_0001" ]; ok "a member created without upload gets the PHOTOS default"
 long=NOM_$(printf %060d 0)
@@ -30,6 +30,11 @@ long=NOM_$(printf %060d 0)
 form NOM=Apres Create >/dev/null; [ "$(ids)" = "STK_0002 STK_0001 STK_0004" ]; ok "a failed insert uses up its number"
 sql "update PARAMS_STK set STK_MEMBRE='STK_9999'"; form NOM=Dix Create >/dev/null
 [[ "$(ids)" = *STK_10000* ]]; ok "STK_9999 is followed by STK_10000"
+
+[ $(form "ID=STK_0001&NOM=Dupont&PRENOM=Eve&ACTIF=false" Edit) = 302 ] && [ "$(sql "select NOM, PRENOM, ACTIF, PHOTOS from MEMBRES where ID='STK_0001'")" = "Dupont	Eve	0	$p" ] && curl -s $site | grep -q '>STK_0001</a></td><td>Dupont</td><td>Eve</td><td>.*False'
+ok "a member edited through the form"
+before=$(sql "select * from MEMBRES")
+[ $(form "ID=STK_0003&NOM=Personne" Edit) = 200 ] && grep -q Personne obj/page && [ "$(sql "select * from MEMBRES")" = "$before" ]; ok "an unknown ID brings the form back"
 
 echo "$pass passed, $fail failed"
 [ $fail = 0 ]
