@@ -9,9 +9,9 @@ service mariadb start
 mariadb -e "create database if not exists decembre; create user if not exists decembre@localhost identified by 'decembre'; grant all on decembre.* to decembre@localhost"
 mariadb decembre < db/schema.sql
 dotnet build -nologo -v q Decembre.csproj
-for p in obj/*.pid; do kill $(cat $p) 2>/dev/null || true; rm -f $p; done
+for p in obj/*.pid; do kill $(cat $p 2>/dev/null) 2>/dev/null || true; rm -f $p; done
 fastcgi-mono-server4 /applications=/:"$PWD" /socket=tcp:127.0.0.1:9000 >obj/fastcgi.log 2>&1 &
 echo $! > obj/fastcgi.pid
 nginx -p "$PWD" -c nginx.conf
-until curl -sf -o /dev/null http://127.0.0.1:8080/Admin; do sleep 1; done
+curl -sf -o /dev/null --retry 60 --retry-connrefused --retry-delay 1 http://127.0.0.1:8080/Admin
 echo "Serving on http://127.0.0.1:8080/"
