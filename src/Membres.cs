@@ -16,6 +16,7 @@ namespace Decembre.Models
         private SqlCommand cmd = null;
         private DataTable dt = null;
         private bool inuse = false;
+        private static readonly object stkLock = new object();
 
         public bool inUse
         {
@@ -76,7 +77,10 @@ namespace Decembre.Models
                 w.WriteLine(e.Server + ":" + e.Message);
                 w.Close();
             }
-            con.Close();
+            finally
+            {
+                con.Close();
+            }
         }
 
         public Membres(Membre up, AdminController ctr, bool update = true)
@@ -115,25 +119,29 @@ namespace Decembre.Models
                     // The counter row in PARAMS_STK holds the last identifier handed out; it is
                     // advanced before the member row is inserted, so a failed insert still uses up
                     // a number.
-                    cmd.CommandText = "select STK_MEMBRE from PARAMS_STK";
-                    string stk = (cmd.ExecuteScalar() == null) ? "" : (string)cmd.ExecuteScalar();
-                    if (stk == "")
+                    string stk;
+                    lock (stkLock)
                     {
-                        stk = "STK_0001";
-                        cmd.Parameters.AddWithValue("@stk", stk);
-                        cmd.CommandText = "insert into PARAMS_STK (STK_MEMBRE) values (@stk)";
-                        cmd.ExecuteNonQuery();
-                    }
-                    else
-                    {
-                        // Parses the number after the first underscore and adds one, zero-padded
-                        // to at least four digits: "STK_0041" becomes "STK_0042", and "STK_9999"
-                        // becomes "STK_10000". A value without an underscore throws outside the
-                        // SqlException handler.
-                        stk = String.Format("STK_{0:0000}", Convert.ToInt32(stk.Split('_')[1])+1);
-                        cmd.Parameters.AddWithValue("@stk", stk);
-                        cmd.CommandText = "update PARAMS_STK set STK_MEMBRE=@stk";
-                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "select STK_MEMBRE from PARAMS_STK";
+                        stk = (cmd.ExecuteScalar() == null) ? "" : (string)cmd.ExecuteScalar();
+                        if (stk == "")
+                        {
+                            stk = "STK_0001";
+                            cmd.Parameters.AddWithValue("@stk", stk);
+                            cmd.CommandText = "insert into PARAMS_STK (STK_MEMBRE) values (@stk)";
+                            cmd.ExecuteNonQuery();
+                        }
+                        else
+                        {
+                            // Parses the number after the first underscore and adds one, zero-padded
+                            // to at least four digits: "STK_0041" becomes "STK_0042", and "STK_9999"
+                            // becomes "STK_10000". A value without an underscore throws outside the
+                            // SqlException handler.
+                            stk = String.Format("STK_{0:0000}", Convert.ToInt32(stk.Split('_')[1])+1);
+                            cmd.Parameters.AddWithValue("@stk", stk);
+                            cmd.CommandText = "update PARAMS_STK set STK_MEMBRE=@stk";
+                            cmd.ExecuteNonQuery();
+                        }
                     }
                     // The uploaded file path is taken out of the session before the move, so a
                     // later create never reuses it, even if the move fails.
@@ -175,7 +183,10 @@ namespace Decembre.Models
                 w.WriteLine(e.Server + ":" + e.Message);
                 w.Close();
             }
-            con.Close();
+            finally
+            {
+                con.Close();
+            }
         }
     }
 }
