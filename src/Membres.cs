@@ -53,6 +53,8 @@ namespace Decembre.Models
                         string phone = (dr[6] == DBNull.Value) ? "" : dr.GetString(6);
                         string mail = (dr[7] == DBNull.Value) ? "" : dr.GetString(7);
                         string photo = dr.GetString(8);
+                        string adr = (dr[9] == DBNull.Value) ? "" : dr.GetString(9);
+                        string desc = (dr[10] == DBNull.Value) ? "" : dr.GetString(10);
                         data.Add(new Membre() {
                             ID = id,
                             NOM = nom,
@@ -62,7 +64,9 @@ namespace Decembre.Models
                             ACTIF = actif,
                             TELEPHONE = phone,
                             EMAIL = mail,
-                            PHOTOS = photo });
+                            PHOTOS = photo,
+                            ADRESSE = adr,
+                            DESCRIPTION = desc });
                     }
                 }
                 else data = null;

@@ -22,7 +22,7 @@ sql "rename table MEMBRES_OFF to MEMBRES; delete from MEMBRES"; rm myAppLog
 
 printf PNGDATA > obj/photo.png; curl -s -b obj/jar -c obj/jar -F file=@obj/photo.png -o /dev/null $site/Importer
 p=/Users/STK_0001/Images/STK_0001_curpro.png
-[ $(form "NOM=Durand&ACTIF=true" Create) = 302 ] && [ "$(photo STK_0001)" = $p ] && [ "$(curl -s 127.0.0.1:8080$p)" = PNGDATA ] && [ "$(ids)" = STK_0001 ]
+[ $(form "NOM=Durand&ACTIF=true&ADRESSE=Lyon" Create) = 302 ] && [ "$(photo STK_0001)" = $p ] && [ "$(curl -s 127.0.0.1:8080$p)" = PNGDATA ] && [ "$(ids)" = STK_0001 ]
 ok "a member created with an uploaded photo"
 [ $(form NOM=Sans Create) = 302 ] && [ -z "$(photo STK_0002)" ] && [ "$(ids)" = "STK_0002 STK_0001" ]; ok "a member created without upload gets the PHOTOS default"
 long=NOM_$(printf %060d 0)
@@ -31,7 +31,7 @@ form NOM=Apres Create >/dev/null; [ "$(ids)" = "STK_0002 STK_0001 STK_0004" ]; o
 sql "update PARAMS_STK set STK_MEMBRE='STK_9999'"; form NOM=Dix Create >/dev/null
 [[ "$(ids)" = *STK_10000* ]]; ok "STK_9999 is followed by STK_10000"
 
-[ $(form "ID=STK_0001&NOM=Dupont&PRENOM=Eve&ACTIF=false" Edit) = 302 ] && [ "$(sql "select NOM, PRENOM, ACTIF, PHOTOS from MEMBRES where ID='STK_0001'")" = "Dupont	Eve	0	$p" ] && curl -s $site | grep -q '>STK_0001</a></td><td>Dupont</td><td>Eve</td><td>.*False'
+curl -s $site/Edit/STK_0001 | grep -q 'value="Lyon"' && [ $(form "ID=STK_0001&NOM=Dupont&PRENOM=Eve&ACTIF=false" Edit) = 302 ] && [ "$(sql "select NOM, PRENOM, ACTIF, PHOTOS from MEMBRES where ID='STK_0001'")" = "Dupont	Eve	0	$p" ] && curl -s $site | grep -q '>STK_0001</a></td><td>Dupont</td><td>Eve</td><td>.*False'
 ok "a member edited through the form"
 before=$(sql "select * from MEMBRES")
 [ $(form "ID=STK_0003&NOM=Personne" Edit) = 200 ] && grep -q Personne obj/page && [ "$(sql "select * from MEMBRES")" = "$before" ]; ok "an unknown ID brings the form back"
