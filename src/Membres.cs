@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
@@ -14,7 +13,6 @@ namespace Decembre.Models
     {
         private SqlConnection con = null;
         private SqlCommand cmd = null;
-        private DataTable dt = null;
         private bool inuse = false;
         private static readonly object stkLock = new object();
 
@@ -110,7 +108,6 @@ namespace Decembre.Models
                 if (update)
                 {
                     cmd.Parameters.AddWithValue("@id", up.ID);
-                    string id = up.ID;
                     cmd.CommandText = "update MEMBRES set NOM=@nom,PRENOM=@prenom,DATE_NAISSANCE=@d1,DATE_INSCRIPTION=@d2,ACTIF=@actif,TELEPHONE=@phone,EMAIL=@mail,ADRESSE=@adr,DESCRIPTION=@desc where ID=@id";
                     int n = cmd.ExecuteNonQuery();
                     // inUse only becomes true when at least one row changed; an unknown ID leaves
